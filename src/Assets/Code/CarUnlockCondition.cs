@@ -1,0 +1,7 @@
+using UnityEngine;
+
+namespace Assets.Code {
+public class CarUnlockCondition : MonoBehaviour {
+  public int starCount;
+}
+}
