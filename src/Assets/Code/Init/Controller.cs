@@ -3,9 +3,7 @@ using Assets.Code.Ads;
 using Assets.Code.Ads.GreedyGame;
 using Assets.Code.GameType;
 using Assets.Code.Models;
-using Assets.Code.Models.Common;
 using Assets.Code.Models.Purchases;
-using Assets.Code.Screens.Main;
 using Assets.Code.Utils;
 using Assets.Code.Configuration;
 using Assets.Code.Screens;
@@ -22,17 +20,10 @@ using com.beltelor.LORVARELGame.Preferences;
 using System;
 using com.beltelor.LORVARELGame.Configuration;
 using com.beltelor.LORVARELLib.Android;
-using com.beltelor.LORVARELLib.Android.vibrations;
-using com.beltelor.LORVARELLib.AnimationsQueue;
 using com.beltelor.LORVARELLib.Components;
-using com.beltelor.LORVARELLib.Components.Interfaces;
 using com.beltelor.LORVARELLib.Data;
-using com.beltelor.LORVARELLib.Functional.Tasks;
 using com.beltelor.LORVARELLib.Reactive;
 using com.beltelor.LORVARELLib.Concurrent;
-using com.beltelor.LORVARELLib.Debug;
-using Assets.Code.BetweenScreensState;
-using com.beltelor.LORVARELLib.Scroller;
 
 namespace Assets.Code.Init {
   public class MainController {

@@ -1,0 +1,68 @@
+// The host: plays Unity, loads the menu scene of the flavor named on the command line and plays frames.
+using System;
+using System.Linq;
+using Assets.Code.GameType;
+using Assets.Code.Init;
+using Assets.Code.Models;
+using Assets.Code.Screens;
+using Assets.Code.Screens.Dialog;
+using com.beltelor.LORVARELLib.Components;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Reactive;
+using UnityEngine;
+
+Application.platform = RuntimePlatform.Android;
+var main = Scene.load(args.FirstOrDefault() == "pony");
+Scene.playUntilMenu(main);
+var music = main.backgroundAudio;
+Console.WriteLine(
+  "active screen: " + string.Join(", ", main.screens.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.gameObject.name))
+  + "\nbackground: " + main.background.sprite.name + ", terrain: " + main.menuTerrain.TerrainMaterial.name
+  + "\nmusic: " + music.clip.name + " at volume " + music.volume + (music.isPlaying ? ", playing" : ", stopped")
+  + "\nno-ads button: " + (main.noAds.gameObject.activeSelf ? "shown" : "hidden")
+);
+foreach (Transform dialog in main.dialogParent) Console.WriteLine("dialog: " + dialog.gameObject.GetComponent<ModalDialog>().text);
+
+// The scene Unity would load: game data with two worlds, and the menu's objects.
+public static class Scene {
+  public static MainInit load(bool pony) {
+    var gameData = pony
+      ? new DataForGameTypePony { ponyScreenPrefab = new GameObject("pony customize screen").AddComponent<PonyCustomizeScreen>() }
+      : (DataForGameType) new DataForGameTypeAdvanced();
+    gameData.worlds = new[] {
+      world("Green Hills", new Either<Sprite, GameObject>(new Sprite { name = "hills sky" }), "grass"),
+      world("Night City", new Either<Sprite, GameObject>(new GameObject("night sky prefab")), "asphalt")
+    };
+    gameData.backgroundAudio = new AudioClip { name = "menu theme" };
+    gameData.backgroundAudioVolume = 0.8f;
+
+    var main = new GameObject("main").AddComponent<MainInit>();
+    main.gameData = gameData;
+    main.screens = new GameObject("screens").AddComponent<ScreensBinding>();
+    main.screens.start = child<Transform>(main.screens.transform, "start screen").gameObject;
+    child<Transform>(main.screens.transform, "worlds screen");
+    var menu = new GameObject("menu").transform;
+    main.background = child<SpriteRenderer>(menu, "background");
+    main.menuTerrain = child<Ferr2DT_PathTerrain>(menu, "terrain");
+    main.backgroundAudio = child<AudioSource>(menu, "music");
+    main.noAds = child<UIClickForwarder>(menu, "no ads");
+    main.dialogParent = new GameObject("dialogs").transform;
+    return main;
+  }
+
+  public static void playUntilMenu(MainInit main) {
+    for (var i = 0; i < 100 && main.menuTerrain.TerrainMaterial == null; i++) MonoBehaviour.frame(0.1f);
+  }
+
+  static WorldBinding world(string name, Either<Sprite, GameObject> background, string terrain) {
+    return new WorldBinding {
+      name = name, prefix = name.ToLower(), backgroundEither = RxRef.a(background), terrain = new Material { name = terrain }
+    };
+  }
+
+  static T child<T>(Transform parent, string name) where T : Component, new() {
+    var go = new GameObject(name);
+    go.transform.SetParent(parent, false);
+    return go.GetComponent<T>() ?? go.AddComponent<T>();
+  }
+}

@@ -1,0 +1,3 @@
+namespace Assets.Code.GameType {
+  public class DataForGameTypeAdvanced : DataForGameType {}
+}

@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using com.beltelor.LORVARELGame.Analytics;
+using com.beltelor.LORVARELGame.Configuration;
+using com.beltelor.LORVARELLib.Concurrent;
+using com.beltelor.LORVARELLib.Functional;
+using com.beltelor.LORVARELLib.Logger;
+using UnityEngine;
+
+namespace com.beltelor.LORVARELGame.AdNetworks {
+  public enum AdNetwork { OGury }
+
+  public static class AdNetworkProvider {
+    public class InitData {
+      public readonly LORVARELConfig cfg;
+      public readonly LORVARELAnalytics analytics;
+
+      public InitData(LORVARELConfig cfg, LORVARELAnalytics analytics) {
+        this.cfg = cfg;
+        this.analytics = analytics;
+      }
+    }
+
+    public class FetchReporter {
+      readonly AdNetwork network;
+      readonly LORVARELAnalytics analytics;
+
+      public FetchReporter(AdNetwork network, LORVARELAnalytics analytics) {
+        this.network = network;
+        this.analytics = analytics;
+      }
+
+      public void report(AE_LORVARELAds_AdFetch.Kind kind) { analytics.report(new AE_LORVARELAds_AdFetch(network, kind)); }
+    }
+
+    public interface IFactory {
+      Option<InterstitialFns> create(InitData initData);
+    }
+
+    public class Factory<Data> : IFactory {
+      readonly AdNetwork network;
+      readonly RuntimePlatform[] platforms;
+      readonly Func<InitData, Option<Data>> init;
+      readonly Func<Data, FetchReporter, InterstitialFns> createInterstitial;
+
+      public Factory(
+        AdNetwork network, RuntimePlatform[] platforms, Func<InitData, Option<Data>> init,
+        Func<Data, FetchReporter, InterstitialFns> createInterstitial
+      ) {
+        this.network = network;
+        this.platforms = platforms;
+        this.init = init;
+        this.createInterstitial = createInterstitial;
+      }
+
+      public Option<InterstitialFns> create(InitData initData) {
+        if (!platforms.Contains(Application.platform)) return F.none<InterstitialFns>();
+        return init(initData).map(data => createInterstitial(data, new FetchReporter(network, initData.analytics)));
+      }
+    }
+  }
+
+  public class AdNetworkProviderHelpers {
+    public static Action logger0(AdNetwork network, string name) { return () => Log.rdebug("[" + network + "] " + name); }
+    public static Option<Data> createData<Data>(Data data) { return data.some(); }
+  }
+
+  public class InterstitialFns {
+    public readonly Action show;
+    public readonly Fn<Future<bool>> fetch;
+
+    public InterstitialFns(AdNetwork network, Action show, Fn<Future<bool>> fetch) {
+      this.show = show;
+      this.fetch = fetch;
+    }
+  }
+
+  public class LORVARELAds {
+    static readonly AdNetworkProvider.IFactory[] factories = { OGuryAdNet.factory };
+
+    readonly List<InterstitialFns> interstitials = new List<InterstitialFns>();
+
+    public LORVARELAds(LORVARELConfig cfg, LORVARELAnalytics analytics) {
+      var initData = new AdNetworkProvider.InitData(cfg, analytics);
+      foreach (var factory in factories)
+        foreach (var interstitial in factory.create(initData)) interstitials.Add(interstitial);
+    }
+
+    public Future<bool> showInterstitial() { return showFrom(0); }
+
+    Future<bool> showFrom(int index) {
+      return Future<bool>.async((promise, _) => {
+        if (index >= interstitials.Count) {
+          promise.tryComplete(false);
+          return;
+        }
+        interstitials[index].fetch().onComplete(found => {
+          if (found) {
+            interstitials[index].show();
+            promise.tryComplete(true);
+          }
+          else showFrom(index + 1).onComplete(shown => promise.tryComplete(shown));
+        });
+      });
+    }
+  }
+}

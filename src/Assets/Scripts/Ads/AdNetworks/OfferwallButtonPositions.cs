@@ -1,0 +1,5 @@
+using UnityEngine;
+
+namespace com.beltelor.LORVARELGame.AdNetworks {
+  public class OfferwallButtonPositions : MonoBehaviour {}
+}

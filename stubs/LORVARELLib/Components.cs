@@ -1,0 +1,6 @@
+// Replacement for the maker's library com.beltelor.LORVARELLib: UI components.
+using UnityEngine;
+
+namespace com.beltelor.LORVARELLib.Components {
+  public class UIClickForwarder : MonoBehaviour {}
+}
