@@ -1,4 +1,4 @@
-// The host: plays Unity, loads the menu scene of the flavor named on the command line and plays frames.
+// The host: plays Unity for the flavor named on the command line and prints the menu.
 using System;
 using System.Linq;
 using Assets.Code.GameType;
@@ -12,18 +12,14 @@ using com.beltelor.LORVARELLib.Reactive;
 using UnityEngine;
 
 Application.platform = RuntimePlatform.Android;
-var main = Scene.load(args.FirstOrDefault() == "pony");
-Scene.playUntilMenu(main);
+var main = Scene.playUntilMenu(Scene.load(args.FirstOrDefault() == "pony"));
 var music = main.backgroundAudio;
-Console.WriteLine(
-  "active screen: " + string.Join(", ", main.screens.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.gameObject.name))
-  + "\nbackground: " + main.background.sprite.name + ", terrain: " + main.menuTerrain.TerrainMaterial.name
-  + "\nmusic: " + music.clip.name + " at volume " + music.volume + (music.isPlaying ? ", playing" : ", stopped")
-  + "\nno-ads button: " + (main.noAds.gameObject.activeSelf ? "shown" : "hidden")
-);
+var screens = main.screens.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.gameObject.name);
+Console.WriteLine($"active screen: {string.Join(", ", screens)}\nbackground: {main.background.sprite.name}");
+Console.WriteLine($"terrain material: {main.menuTerrain.TerrainMaterial.name}\nmusic: {music.clip.name} at volume {music.volume}, playing: {music.isPlaying}\nno-ads button shown: {main.noAds.gameObject.activeSelf}");
 foreach (Transform dialog in main.dialogParent) Console.WriteLine("dialog: " + dialog.gameObject.GetComponent<ModalDialog>().text);
 
-// The scene Unity would load: game data with two worlds, and the menu's objects.
+// The scene Unity would load.
 public static class Scene {
   public static MainInit load(bool pony) {
     var gameData = pony
@@ -50,8 +46,9 @@ public static class Scene {
     return main;
   }
 
-  public static void playUntilMenu(MainInit main) {
+  public static MainInit playUntilMenu(MainInit main) {
     for (var i = 0; i < 100 && main.menuTerrain.TerrainMaterial == null; i++) MonoBehaviour.frame(0.1f);
+    return main;
   }
 
   static WorldBinding world(string name, Either<Sprite, GameObject> background, string terrain) {

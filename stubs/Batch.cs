@@ -1,4 +1,4 @@
-// Stand-in for the Batch SDK (promo codes, push) and its server, whose offers the caller fills.
+// Stand-in for the Batch SDK and its server, whose offers the caller fills.
 using System;
 using System.Collections.Generic;
 using System.Linq;

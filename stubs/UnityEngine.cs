@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (host): the members the game calls, and a frame loop that plays Unity's part.
+// Stand-in for the Unity engine (host), with a frame loop.
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -17,9 +17,8 @@ namespace UnityEngine {
     public static T Instantiate<T>(T original) where T : Object {
       var source = original as GameObject ?? (original as Component).gameObject;
       var copy = new GameObject(source.name);
-      foreach (var c in source.components.Where(c => !(c is Transform)))
-        copy.add((Component) c.MemberwiseClone());
-      return original is GameObject ? (T) (Object) copy : (T) (Object) copy.components.First(c => c.GetType() == original.GetType());
+      foreach (var c in source.components.Where(c => !(c is Transform))) copy.add((Component) c.MemberwiseClone());
+      return (T) (original is GameObject ? copy : (Object) copy.components.First(c => c.GetType() == original.GetType()));
     }
 
     public static void Destroy(Object obj) {
@@ -101,17 +100,13 @@ namespace UnityEngine {
       if (routine.MoveNext()) routines.Add(routine);
     }
 
-    // Stand-in only: plays one frame, as Unity's player loop does.
+    // Stand-in only: plays a frame, Start and Update by name as Unity does, then the coroutines.
     public static void frame(float dt) {
       time += dt;
       var running = routines.ToList();
-      var behaviours = GameObject.all.Where(go => go.activeSelf)
-        .SelectMany(go => go.components.OfType<MonoBehaviour>()).ToList();
-      foreach (var b in behaviours) {
-        if (!b.started) {
-          b.started = true;
-          b.call("Start");
-        }
+      foreach (var b in GameObject.all.Where(go => go.activeSelf).SelectMany(go => go.components.OfType<MonoBehaviour>()).ToList()) {
+        if (!b.started) b.call("Start");
+        b.started = true;
         b.call("Update");
       }
       foreach (var r in running)
@@ -119,13 +114,10 @@ namespace UnityEngine {
     }
 
     void call(string method) {
-      for (var type = GetType(); type != null; type = type.BaseType) {
-        var m = type.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-        if (m != null) {
-          m.Invoke(this, null);
-          return;
-        }
-      }
+      var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+      var type = GetType();
+      while (type.GetMethod(method, flags) == null && type != typeof(MonoBehaviour)) type = type.BaseType;
+      type.GetMethod(method, flags)?.Invoke(this, null);
     }
   }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the OGury Presage ad SDK: answers an ad request on the next frame as `answer` says.
+// Stand-in for the OGury Presage ad SDK: answers on the next frame as `answer` says.
 using com.beltelor.LORVARELLib.Concurrent;
 
 public static class WPresage {

@@ -1,4 +1,4 @@
-// Replacement for the maker's library com.beltelor.LORVARELLib: ad listener helpers.
+// Replacement for com.beltelor.LORVARELLib: ad listener helpers.
 using System;
 
 namespace com.beltelor.LORVARELLib.Android.Ads {

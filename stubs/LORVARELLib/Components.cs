@@ -1,4 +1,4 @@
-// Replacement for the maker's library com.beltelor.LORVARELLib: UI components.
+// Replacement for com.beltelor.LORVARELLib: UI components.
 using UnityEngine;
 
 namespace com.beltelor.LORVARELLib.Components {

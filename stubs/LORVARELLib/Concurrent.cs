@@ -1,4 +1,4 @@
-// Replacement for the maker's library com.beltelor.LORVARELLib: futures and delays.
+// Replacement for com.beltelor.LORVARELLib: futures and delays.
 using System;
 using System.Collections;
 using UnityEngine;
@@ -25,7 +25,6 @@ namespace com.beltelor.LORVARELLib.Concurrent {
       completed = true;
       result = value;
       listeners?.Invoke(value);
-      listeners = null;
       return true;
     }
   }

@@ -1,10 +1,8 @@
-// Replacement for the maker's library com.beltelor.LORVARELLib: data types.
+// Replacement for com.beltelor.LORVARELLib: data types.
 namespace com.beltelor.LORVARELLib.Data {
   public struct Duration {
     public readonly float seconds;
 
     public Duration(float seconds) { this.seconds = seconds; }
-
-    public override string ToString() { return seconds + "s"; }
   }
 }

@@ -1,4 +1,4 @@
-// Replacement for the maker's library com.beltelor.LORVARELLib: the debug console.
+// Replacement for com.beltelor.LORVARELLib: the debug console.
 using System;
 using System.Collections.Generic;
 

@@ -1,4 +1,4 @@
-// Replacement for the maker's library com.beltelor.LORVARELLib: extension methods.
+// Replacement for com.beltelor.LORVARELLib: extension methods.
 using System;
 using System.Collections.Generic;
 using com.beltelor.LORVARELLib.Functional;

@@ -1,4 +1,4 @@
-// Replacement for the maker's library com.beltelor.LORVARELLib: functional types.
+// Replacement for com.beltelor.LORVARELLib: functional types.
 using System;
 using System.Collections.Generic;
 

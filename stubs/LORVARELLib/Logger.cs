@@ -1,4 +1,4 @@
-// Replacement for the maker's library com.beltelor.LORVARELLib: logging to the console.
+// Replacement for com.beltelor.LORVARELLib: logging to the console.
 using System;
 
 namespace com.beltelor.LORVARELLib.Logger {

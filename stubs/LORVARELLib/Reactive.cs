@@ -1,4 +1,4 @@
-// Replacement for the maker's library com.beltelor.LORVARELLib: reactive values.
+// Replacement for com.beltelor.LORVARELLib: reactive values.
 using System;
 using System.Collections.Generic;
 

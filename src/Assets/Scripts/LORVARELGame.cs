@@ -90,7 +90,7 @@ namespace com.beltelor.LORVARELGame.Init {
   public class StageReporting<A> {
     public void start(A stage) { report(stage, "started"); }
     public void finish(A stage) { report(stage, "finished"); }
-    static void report(A stage, string what) { Log.rdebug("[Init] " + stage + " " + what + " at " + DateTime.Now.ToString("HH:mm:ss.fff")); }
+    static void report(A stage, string what) { Log.rdebug("[Init] " + stage + " " + what + " at " + DateTime.Now.TimeOfDay); }
   }
 
   public interface IDelayedInitSubsystem<A> {
@@ -98,7 +98,7 @@ namespace com.beltelor.LORVARELGame.Init {
   }
 
   public class DelayedInitSubsystem<A> : IDelayedInitSubsystem<A> {
-    public Future<A> future { get; private set; }
+    public Future<A> future { get; }
     public DelayedInitSubsystem(Future<A> future) { this.future = future; }
   }
 }

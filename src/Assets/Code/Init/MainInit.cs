@@ -47,9 +47,8 @@ namespace Assets.Code.Init {
       );
       var unlockedAll = RxRef.a(false);
       var dialogFactory = new DialogFactory(dialogParent);
-      var config = new DelayedInitSubsystem<LORVARELConfig>(Future<LORVARELConfig>.async((p, _) => p.tryComplete(lorvarelConfig)));
-      var lorvarelAds = new LORVARELAds(lorvarelConfig, analytics);
-      var ads = new DelayedInitSubsystem<LORVARELAds>(Future<LORVARELAds>.async((p, _) => p.tryComplete(lorvarelAds)));
+      var config = initialized(lorvarelConfig);
+      var ads = initialized(new LORVARELAds(lorvarelConfig, analytics));
       batchOpt = BatchGameSupport.instance.createBatchCfg(models.wModels, unlockedAll, analytics, dialogFactory)
         .map(cfg => new BatchOps(cfg));
       var stageReporting = new StageReporting<InitStageName>();
@@ -71,6 +70,10 @@ namespace Assets.Code.Init {
           F.none<GreedyGameLORVARELManager>(), xPromoConfig, coinCollectSound, new Subject<ScreenEvent>()
         )
       );
+    }
+
+    static IDelayedInitSubsystem<A> initialized<A>(A value) {
+      return new DelayedInitSubsystem<A>(Future<A>.async((promise, _) => promise.tryComplete(value)));
     }
   }
 

@@ -1,4 +1,3 @@
-using Assets.Code.Screens.Dialog;
 using UnityEngine;
 
 namespace Assets.Code.Screens.Dialog {
@@ -17,8 +16,8 @@ namespace Assets.Code.Screens.Factories {
 
     public DialogFactory(Transform parent) { this.parent = parent; }
 
-    public ModalDialog createShortInfo(string text, string closeText, ModalDialog.ButtonColor buttonColor, int height) {
-      var dialog = new GameObject("dialog").AddComponent<ModalDialog>();
+    public Dialog.ModalDialog createShortInfo(string text, string closeText, Dialog.ModalDialog.ButtonColor buttonColor, int height) {
+      var dialog = new GameObject("dialog").AddComponent<Dialog.ModalDialog>();
       dialog.transform.SetParent(parent, worldPositionStays: false);
       dialog.text = text;
       dialog.closeText = closeText;

@@ -39,24 +39,20 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
     }
 
     public class Factory<Data> : IFactory {
-      readonly AdNetwork network;
       readonly RuntimePlatform[] platforms;
-      readonly Func<InitData, Option<Data>> init;
-      readonly Func<Data, FetchReporter, InterstitialFns> createInterstitial;
+      readonly Func<InitData, Option<InterstitialFns>> createOnPlatform;
 
       public Factory(
         AdNetwork network, RuntimePlatform[] platforms, Func<InitData, Option<Data>> init,
         Func<Data, FetchReporter, InterstitialFns> createInterstitial
       ) {
-        this.network = network;
         this.platforms = platforms;
-        this.init = init;
-        this.createInterstitial = createInterstitial;
+        createOnPlatform = initData =>
+          init(initData).map(data => createInterstitial(data, new FetchReporter(network, initData.analytics)));
       }
 
       public Option<InterstitialFns> create(InitData initData) {
-        if (!platforms.Contains(Application.platform)) return F.none<InterstitialFns>();
-        return init(initData).map(data => createInterstitial(data, new FetchReporter(network, initData.analytics)));
+        return platforms.Contains(Application.platform) ? createOnPlatform(initData) : F.none<InterstitialFns>();
       }
     }
   }
@@ -87,21 +83,16 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
         foreach (var interstitial in factory.create(initData)) interstitials.Add(interstitial);
     }
 
-    public Future<bool> showInterstitial() { return showFrom(0); }
+    public Future<bool> showInterstitial() { return Future<bool>.async((promise, _) => showFrom(0, promise)); }
 
-    Future<bool> showFrom(int index) {
-      return Future<bool>.async((promise, _) => {
-        if (index >= interstitials.Count) {
-          promise.tryComplete(false);
-          return;
+    void showFrom(int index, Promise<bool> promise) {
+      if (index == interstitials.Count) promise.tryComplete(false);
+      else interstitials[index].fetch().onComplete(found => {
+        if (!found) showFrom(index + 1, promise);
+        else {
+          interstitials[index].show();
+          promise.tryComplete(true);
         }
-        interstitials[index].fetch().onComplete(found => {
-          if (found) {
-            interstitials[index].show();
-            promise.tryComplete(true);
-          }
-          else showFrom(index + 1).onComplete(shown => promise.tryComplete(shown));
-        });
       });
     }
   }

@@ -1,3 +1,4 @@
+using Assets.Code.Configuration;
 using Assets.Code.Screens;
 
 namespace Assets.Code.Init {
@@ -17,8 +18,6 @@ namespace Assets.Code.Init {
   public class PurchasesInitPartPony : PurchasesInitPart {
     public PurchasesInitPartPony(PurchasesInitPartArgs args, ScreensInitPartPony screensPart) : base(args) {}
   }
-}
 
-namespace Assets.Code.Configuration {
   public class PonyGameConfig : AdvancedGameConfig {}
 }
