@@ -39,14 +39,11 @@ namespace com.beltelor.LORVARELLib.Functional {
 
     public Either(A left) {
       this.left = left;
-      right = default(B);
       isLeft = true;
     }
 
     public Either(B right) {
-      left = default(A);
       this.right = right;
-      isLeft = false;
     }
 
     public void voidFold(Action<A> onLeft, Action<B> onRight) {
