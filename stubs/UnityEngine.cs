@@ -115,9 +115,13 @@ namespace UnityEngine {
 
     void call(string method) {
       var flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-      var type = GetType();
-      while (type.GetMethod(method, flags) == null && type != typeof(MonoBehaviour)) type = type.BaseType;
-      type.GetMethod(method, flags)?.Invoke(this, null);
+      for (var type = GetType(); type != typeof(MonoBehaviour); type = type.BaseType) {
+        var m = type.GetMethod(method, flags);
+        if (m != null) {
+          m.Invoke(this, null);
+          return;
+        }
+      }
     }
   }
 }
