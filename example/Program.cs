@@ -5,7 +5,6 @@ using Assets.Code.GameType;
 using Assets.Code.Init;
 using Assets.Code.Models;
 using Assets.Code.Screens;
-using Assets.Code.Screens.Dialog;
 using com.beltelor.LORVARELLib.Components;
 using com.beltelor.LORVARELLib.Functional;
 using com.beltelor.LORVARELLib.Reactive;
@@ -17,7 +16,6 @@ var music = main.backgroundAudio;
 var screens = main.screens.transform.Cast<Transform>().Where(t => t.gameObject.activeSelf).Select(t => t.gameObject.name);
 Console.WriteLine($"active screen: {string.Join(", ", screens)}\nbackground: {main.background.sprite.name}");
 Console.WriteLine($"terrain material: {main.menuTerrain.TerrainMaterial.name}\nmusic: {music.clip.name} at volume {music.volume}, playing: {music.isPlaying}\nno-ads button shown: {main.noAds.gameObject.activeSelf}");
-foreach (Transform dialog in main.dialogParent) Console.WriteLine("dialog: " + dialog.gameObject.GetComponent<ModalDialog>().text);
 
 // The scene Unity would load.
 public static class Scene {

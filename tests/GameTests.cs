@@ -151,7 +151,8 @@ public class GameTests : MainController<AdsInitPart, ScreensInitPartAdvanced, Pu
     new LORVARELAds(main.lorvarelConfig, new LORVARELAnalytics()).showInterstitial().onComplete(r => shown = r);
     play(0.1f);
     LORVARELGame.adNetworkLogging.value = false;
-    Assert.Equal((11, 3, true), (WPresage.eulasShown, log.ToString().Split("[OGury] onAdFound").Length - 1, shown));
+    text = log.ToString();
+    Assert.Equal((11, 3, true, -1), (WPresage.eulasShown, text.Split("[OGury] onAdFound").Length - 1, shown, text.IndexOf("Expired")));
   }
 
   [Fact]

@@ -66,6 +66,7 @@ namespace com.beltelor.LORVARELGame.AdNetworks {
 
             ASync.WithDelay(
               data.cfg.maxWaitForAdSeconds.seconds, () => {
+                if (!promise.tryComplete(false)) return;
                 data.analytics.report(
                   new AE_LORVARELAds_OGuryFetchExpired(data.cfg.maxWaitForAdSeconds)
                 );
