@@ -25,9 +25,9 @@ namespace Assets.Code.Init {
     public static IEnumerator init(
       StageReporting<InitStageName> stageReporting,
       DataForGameTypePony gameData,
-      Assets.Code.Screens.ScreensBinding screens,
+      ScreensBinding screens,
       ITLPIAB iab,
-      Assets.Code.Screens.RateUs rateUs,
+      RateUs rateUs,
       RectTransform additionalButtonsPanel,
       SpriteRenderer background,
       UIClickForwarder noAds,
